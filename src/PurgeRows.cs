@@ -23,9 +23,16 @@ class PurgeRows
 			FileInfo[] files = di.GetFiles("*.xml");
 			PurgeRows p = new PurgeRows();
 			foreach(FileInfo f in files) {
-				p.RemoveBadRows(f.FullName);
+				try {
+					p.RemoveBadRows(f.FullName);
+				} catch (Exception e) {
+					Console.Error.WriteLine(f.FullName + ": " + e.Message);
+					Environment.ExitCode = 1;
+				}
 			}
-		} catch (Exception) {
+		} catch (Exception e) {
+			Console.Error.WriteLine(e.Message);
+			Environment.ExitCode = 1;
 		}
 	}
 
@@ -43,9 +50,9 @@ class PurgeRows
 		spaceMgr.AddNamespace("o", "urn:schemas-microsoft-com:office:office");
 		spaceMgr.AddNamespace("x", "urn:schemas-microsoft-com:office:excel");
 		spaceMgr.AddNamespace("ss", "urn:schemas-microsoft-com:office:spreadsheet");
-		// A file without a Worksheet/Table makes nodeTable null, and the following call throws,
-		// which also ends the whole run.
+		// A file without a Worksheet/Table has no rows to purge and is left alone.
 		XmlNode nodeTable = nodeRoot.SelectSingleNode("ss:Worksheet/ss:Table", spaceMgr);
+		if (nodeTable == null) return;
 		XmlNodeList nodeListRows = nodeTable.SelectNodes("ss:Row", spaceMgr);
 		if (nodeListRows.Count > 0) 
 		{
@@ -68,8 +75,8 @@ class PurgeRows
 		{
 			FileInfo fileMarks = new FileInfo(fileName);
 			string backupFilename = fileName + ".BAK";
-			// CopyTo throws if a .BAK file already exists; the exception reaches Main's catch, so
-			// this file is left unsaved and no later files are processed.
+			// CopyTo throws if a .BAK file already exists, so an earlier backup is never overwritten;
+			// Main reports this file, left unsaved, and goes on with the next.
 			fileMarks.CopyTo(backupFilename);
 			// A null encoding writes UTF-8.
 			XmlTextWriter writer = new XmlTextWriter(fileName, null);

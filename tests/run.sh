@@ -42,10 +42,12 @@ check "no argument: the default folder beside the exe is purged" \
 
 d=$tmp/bak; mkdir "$d"
 book "$d/marks.xml" 'SP1' 'SP2_W'
+book "$d/next.xml" 'SP1' 'SP2_W'
 echo older >"$d/marks.xml.BAK"
-mono "$exe" "$d"
-check "an existing .BAK: the workbook is left unsaved and the .BAK kept" \
-	'cmp -s "$d/marks.xml" "$d/marks.xml.orig" && [ "$(cat "$d/marks.xml.BAK")" = older ]'
+mono "$exe" "$d" 2>"$tmp/err"; rc=$?
+check "an existing .BAK: that workbook is named in an error and left unsaved, the .BAK kept, the next purged" \
+	'[ $rc = 1 ] && grep -q marks.xml "$tmp/err" && cmp -s "$d/marks.xml" "$d/marks.xml.orig" && [ "$(cat "$d/marks.xml.BAK")" = older ] && ! grep -q SP2_W "$d/next.xml"'
+check "a missing folder: an error and a non-zero exit" '! mono "$exe" "$tmp/none" 2>/dev/null'
 
 echo "$pass passed, $fail failed"
 [ "$fail" = 0 ]
